@@ -59,7 +59,7 @@ public class GameSimulator : MonoBehaviour
     [Space, Tooltip("Разделитель в csv файле")]
     public string CsvDelimiter = ";";
 
-    [Tooltip("Пусть для сохранения результатов, если пусто, то будет открыт диалог выбора пути")]
+    [Tooltip("Пусть для сохранения результатов, если пусто, то в persistentDataPath")]
     public string SavePath = string.Empty;
 
     [Tooltip("Автоматически открыть результаты после завершения симуляции")]
@@ -109,6 +109,14 @@ public class GameSimulator : MonoBehaviour
         if (BuildingParams == null)
         {
             BuildingParams = Utils.ResourceLoader.GetData<BuildingParams>("BuildingParams");
+        }
+    }
+
+    private void Start()
+    {
+        if (GenerateOnStart)
+        {
+            Simulate();
         }
     }
 
@@ -278,6 +286,11 @@ public class GameSimulator : MonoBehaviour
 
         var time = UnityEngine.Time.realtimeSinceStartup - _startTime;
         Debug.LogFormat("Simulation time: {0}", TimeHelper.FormatTime((int) time, false));
+
+        if (QuitOnComplete)
+        {
+            Application.Quit();
+        }
     }
 
     /// <summary>
@@ -557,7 +570,9 @@ public class GameSimulator : MonoBehaviour
     private string SaveToFile(string csv)
     {
         var filePath = string.Empty;
-        filePath = Path.Combine(Application.persistentDataPath, GetFileName() + ".csv");
+        var folder = string.IsNullOrEmpty(SavePath) ? Application.persistentDataPath : SavePath;
+        Directory.CreateDirectory(folder);
+        filePath = Path.Combine(folder, GetFileName() + ".csv");
         File.WriteAllText(filePath, csv, Encoding.UTF8);
 
         return filePath;

@@ -506,12 +506,12 @@ namespace Cloud
         private const string TopPrestigeLeaderboardId = "ec64e429-c6f1-4675-96b2-ca55857c2c95";
         public static IPromise<List<LeaderboardData>> LoadPrestigeLeaderboard()
         {
-            return NakamaClient.LoadLeaderboard(TopPrestigeLeaderboardId);
+            return NakamaClient.LoadLeaderboard(TopPrestigeLeaderboardId, 200, null, true);
         }
 
         public static IPromise<LeaderboardData> LoadMeInPrestigeLeaderboard()
         {
-            return NakamaClient.LoadMeInLeaderboard(TopPrestigeLeaderboardId);
+            return NakamaClient.LoadMeInLeaderboard(TopPrestigeLeaderboardId, true);
         }
         
         public static IPromise<List<LeaderboardData>> LoadTowerLeaderboard(string location)
@@ -541,7 +541,7 @@ namespace Cloud
         public static IPromise<List<FbUser>> LoadFriendsLeaderboard()
         {
             var friends = new List<FbUser>();
-            var result = NakamaClient.LoadFriendsLeaderboard(TopPrestigeLeaderboardId)
+            var result = NakamaClient.LoadFriendsLeaderboard(TopPrestigeLeaderboardId, true)
                 .Then(friendsData =>
                 {
                     // With no friends, the list stays empty, no avatar requests are made, and the

@@ -1,0 +1,7 @@
+namespace ClickBonuses
+{
+    public interface IClickBonus
+    {
+        Enums.ClickBonuses BonusType { get; }
+    }
+}

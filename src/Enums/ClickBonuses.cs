@@ -1,0 +1,10 @@
+namespace Enums
+{
+    public enum ClickBonuses
+    {
+        Coins,
+        Gems,
+        TowerX2,
+        FastUpgrade,
+    }
+}

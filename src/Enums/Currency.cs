@@ -1,0 +1,8 @@
+namespace Enums
+{
+    public enum Currency
+    {
+        Coins,
+        Gems,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Enums
+{
+    public enum HitTypes
+    {
+        Miss,
+        Normal,
+        Good,
+        Perfect,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Enums
+{
+    public enum ModificatorTypes
+    {
+        AllCoins,
+        TowerCoins,
+        IncomeTime,
+        AutoCollect,
+        UpgradeTime,
+        BuildingCost,
+        PassiveCoins,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Enums
+{
+    public enum VideoAdSources
+    {
+        ContinueTower,
+        DoubleIncome,
+        FreeGems,
+    }
+}

@@ -1,0 +1,14 @@
+using Enums;
+
+namespace Events
+{
+    public class BlockHitEvent : GameEvent
+    {
+        public readonly HitTypes HitType;
+
+        public BlockHitEvent(HitTypes hitType)
+        {
+            HitType = hitType;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Events
+{
+    public class DisplayNameChanged : GameEvent
+    {
+        public readonly string NewName;
+
+        public DisplayNameChanged(string newName)
+        {
+            NewName = newName;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Store
+{
+    [Serializable]
+    public class StoreItem
+    {
+        public string SystemName;
+    }
+}

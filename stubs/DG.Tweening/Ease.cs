@@ -1,0 +1,10 @@
+// Stand-in for DOTween (DG.Tweening.Ease): written from this game's callers.
+namespace DG.Tweening
+{
+    public enum Ease
+    {
+        Linear,
+        OutQuad,
+        InOutSine,
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the Nakama game server's 0.x client SDK: written from this game's callers; talks to the in-process NakamaServer.
+namespace Nakama
+{
+    /// <summary>Socket kind the client would use; only recorded.</summary>
+    public enum TransportType
+    {
+        Socket,
+        WebSocket
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine (UnityEngine.Quaternion): written from this game's callers.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Quaternion
+    {
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        public static Quaternion identity => new Quaternion { w = 1 };
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the Unity engine (UnityEngine.WaitUntil): written from this game's callers.
+using System;
+
+namespace UnityEngine
+{
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+
+        public WaitUntil(Func<bool> predicate)
+        {
+            _predicate = predicate;
+        }
+
+        public override bool keepWaiting => !_predicate();
+    }
+}
