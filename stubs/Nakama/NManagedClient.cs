@@ -44,12 +44,13 @@ namespace Nakama
             }
         }
 
+        /// <summary>A close the client asks for itself is known at once: OnDisconnect runs before this returns.</summary>
         public void Disconnect()
         {
             if (_userId != null)
             {
                 _userId = null;
-                _answers.Enqueue(() => OnDisconnect?.Invoke(new NDisconnectEvent(1000, "disconnect")));
+                OnDisconnect?.Invoke(new NDisconnectEvent(1000, "disconnect"));
             }
         }
 

@@ -82,7 +82,7 @@ namespace UnityEngine
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var visible = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
-                    if (visible && !field.IsInitOnly && !field.IsNotSerialized && IsSerializable(field.FieldType))
+                    if (visible && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute), false) && IsSerializable(field.FieldType))
                     {
                         fields.Add(field);
                     }
