@@ -43,5 +43,14 @@ namespace Tests
             game.Execute("event GameOver 3 continue");
             Assert.DoesNotContain(Events, e => e.Key.StartsWith("hits:"));
         }
+
+        [Fact]
+        public void ATappedClickBonusIsReported()
+        {
+            var game = World.Start();
+            Utils.Singleton<ClickBonuses.ClickBonusSpawner>.Instance.SpawnCustomBonus(new ClickBonuses.ClickBonusGems(3));
+            game.Execute("tap");
+            Assert.Contains(new KeyValuePair<string, float?>("clickBonus:Gems", null), Events);
+        }
     }
 }
