@@ -37,16 +37,6 @@ namespace UnityEngine
             Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture));
         }
 
-        public static float GetFloat(string key, float defaultValue = 0)
-        {
-            return Get(key, "f:", out var value) ? float.Parse(value, CultureInfo.InvariantCulture) : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture));
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return Get(key, "s:", out var value) ? value : defaultValue;
@@ -55,11 +45,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Set(key, "s:" + value);
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
         }
 
         public static void DeleteKey(string key)

@@ -4,12 +4,7 @@ namespace UnityEngine
     public static class Random
     {
         private const int Steps = 1 << 24;
-        private static System.Random _random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            _random = new System.Random(seed);
-        }
+        private static readonly System.Random _random = new System.Random();
 
         /// <summary>
         /// The maximum is excluded; a range that is empty gives the minimum.

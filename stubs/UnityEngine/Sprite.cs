@@ -4,14 +4,12 @@ namespace UnityEngine
 {
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite {texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = 100, name = texture.name};
+            return new Sprite {rect = rect, pixelsPerUnit = 100, name = texture.name};
         }
     }
 }
