@@ -1,3 +1,4 @@
+using Events;
 using Locations;
 using Saves;
 using UnityEngine;
@@ -28,5 +29,7 @@ public class DataShareSystem : PersistentSingleton<DataShareSystem>
     {
         Debug.Log("The game continues from the cloud save");
         PersistentSingleton<SaveSystem>.Instance.ReplaceSave(save);
+        // The name label shows the save's name, as after a start with that save.
+        PersistentSingleton<EventManager>.Instance.TriggerEvent(new DisplayNameChanged(save.PlayerDisplayName));
     }
 }

@@ -143,7 +143,7 @@ namespace Tests
             Assert.Equal("A", PlayerPrefs.GetString(PrefNames.FacebookId));
             Assert.Equal(1, raised);
             Assert.Single(NakamaServer.Records(Net.Prestige));
-            Assert.Single(NakamaServer.Records(Net.Megapolis));
+            Assert.Empty(NakamaServer.Records(Net.Megapolis));
             Assert.Equal(MainUiSystem.PopupState.SaveSync, Net.Popup);
 
             Net.Get(game, CloudService.FacebookLogout());
@@ -159,9 +159,11 @@ namespace Tests
             var game = World.Start();
             Assert.True(Net.FacebookLogin(game, "cancel"));
             Assert.Null(Net.Me.FacebookId);
-            NakamaClient.Disconnect();
+            Assert.Equal(0, Net.Logged("fb/me start"));
+            Net.FacebookLogin(game, "A");
+            game.Execute("focus on");
             Assert.Equal("NoInternet", Net.Error(game, CloudService.FacebookLogin()));
-            Assert.False(FB.IsLoggedIn);
+            Assert.Equal(1, Net.Logged("fb/me start"));
         }
 
         [Fact]
@@ -182,6 +184,12 @@ namespace Tests
             Assert.Equal("B", user.FacebookId);
             Assert.Equal("B", CloudUserMetadata.FromJson(user.Metadata).FacebookId);
             Assert.Equal("B", PlayerPrefs.GetString(PrefNames.FacebookId));
+
+            Assert.False(Net.FacebookLogin(game, "C"));
+            Assert.Equal("C", user.FacebookId);
+            Net.Get(game, CloudService.FacebookLogout());
+            Assert.False(Net.FacebookLogin(game, "D"));
+            Assert.Equal("D", user.FacebookId);
         }
 
         [Fact]
@@ -189,19 +197,24 @@ namespace Tests
         {
             var game = World.Start();
             Net.FacebookLogin(game, "A");
+            game.Execute("event GameOver 5");
             var first = Net.Me;
             game = Net.NewInstall();
             var second = Net.Me;
             Assert.NotSame(first, second);
-            var raised = 0;
-            PersistentSingleton<EventManager>.Instance.AddListener<FacebookLoginSuccess>(e => raised++);
+            var raised = new System.Collections.Generic.List<string>();
+            PersistentSingleton<EventManager>.Instance.AddListener<FacebookLoginSuccess>(e => raised.Add(NakamaClient.Self.Id));
 
             Assert.False(Net.FacebookLogin(game, "A"));
             Assert.True(NakamaClient.Connected);
             Assert.Same(first, Net.Me);
             Assert.Null(second.FacebookId);
-            Assert.True(raised > 0);
+            Assert.Equal(new[] {first.Id}, raised);
+            Assert.Equal(MainUiSystem.PopupState.SaveSync, Net.Popup);
             Assert.True(ObscuredPrefs.GetBool(PrefNames.AutosaveEnabled, true));
+
+            Net.Get(game, CloudService.FacebookLogout());
+            Assert.Same(second, Net.Me);
         }
 
         [Fact]
@@ -211,13 +224,32 @@ namespace Tests
             Net.FacebookLogin(game, "A");
             game = Net.NewInstall();
             var device = Net.Me;
-            // From now on the server hands out sessions that are dead on arrival: the switch's login fails.
+            // While the server hands out sessions that are dead on arrival, the switch's login fails.
             NakamaServer.SessionLifetime = TimeSpan.Zero;
-            Net.FacebookLogin(game, "A");
+            Assert.ThrowsAny<NakamaException>(() => Net.FacebookLogin(game, "A"));
+            Assert.Equal(0, Net.Logged("Facebook linked"));
             Assert.False(ObscuredPrefs.GetBool(PrefNames.AutosaveEnabled, true));
             Assert.False(FB.IsLoggedIn);
-            Assert.True(NakamaClient.Connected);
+            Assert.Equal(2, Net.Logged("Nakama login with id"));
+            NakamaServer.SessionLifetime = TimeSpan.FromHours(1);
+            game.Execute("focus on");
+            game.Wait(0.2f);
             Assert.Same(device, Net.Me);
+        }
+
+        [Fact]
+        public void AClockThatRunsOutMaySendAgain()
+        {
+            var game = World.Start();
+            NakamaClient.Disconnect();
+            NakamaServer.SessionLifetime = TimeSpan.Zero;
+            // The connect fails, so what is sent from now on waits for an answer that never comes.
+            Net.Error(game, NakamaClient.CustomLogin("other"));
+            IPromise retry = null;
+            NakamaClient.FetchSelf().Catch(e => retry = NakamaClient.FetchSelf());
+            game.Wait(11);
+            Assert.IsType<TimeoutException>(Assert.ThrowsAny<Exception>(() => Net.Get(game, retry)));
+            Assert.Equal(0, Net.Logged("Collection was modified"));
         }
 
         // Job 13: cloud save.
@@ -230,12 +262,14 @@ namespace Tests
             game.Wait(0.2f);
             Assert.Equal(1, CloudSaveRecord.FromJson(Net.CloudSave).TowerGamesCount);
 
-            Net.WriteCloudSave(game, new OnlineSaveData {DeviceId = "another", Gems = 500});
+            Net.WriteCloudSave(game, new OnlineSaveData {DeviceId = "another", Gems = 500, PlayerDisplayName = "Cloud City"});
             game.Execute("focus on");
             game.Wait(0.2f);
             Assert.Equal(MainUiSystem.PopupState.SaveSync, Net.Popup);
             game.Execute("click SaveSyncPopup YesButtonClick");
             Assert.Equal(500, Net.Save.Gems);
+            game.Execute("click DisplayNameText ChangeName");
+            Assert.Equal("Cloud City", TouchScreenKeyboard.Current.text);
             Assert.Equal(MainUiSystem.PopupState.None, Net.Popup);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using Cloud;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Facebook.Unity;
@@ -160,6 +161,7 @@ namespace Tests
             Assert.Equal((11.0, 1), (tower.Score, tower.Place));
             var me = Net.Get(game, CloudService.LoadMeInPrestigeLeaderboard());
             Assert.Equal((Net.Me.Id, 3.0, -1), (me.UserId, me.Score, me.Place));
+            game.Execute("focus on");
             me = Net.Get(game, CloudService.LoadMeInTowerLeaderboard("Megapolis"));
             Assert.Equal(("FireMan", 11.0, -1), (me.Avatar, me.Score, me.Place));
             Assert.Null(Net.Get(game, CloudService.LoadMeInTowerLeaderboard("Egypt")));
@@ -203,6 +205,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AFriendWhosePictureNeverComesIsLeftOut()
+        {
+            var game = World.Start();
+            FacebookUser(game, "F1", 7);
+            FacebookUser(game, "F2", 5);
+            FacebookUser(game, "me", null);
+            FB.Unanswered.Add("/F2/picture");
+            var friends = CloudService.LoadFriendsLeaderboard();
+            game.Wait(0.2f);
+            Thread.Sleep(5500);
+            Assert.Equal("F1", Assert.Single(Net.Get(game, friends)).FacebookId);
+        }
+
+        [Fact]
         public void ASecondPageFollowsAFullFirstOne()
         {
             var game = World.Start();
@@ -217,7 +233,11 @@ namespace Tests
         public void GenerateBotsWritesTestEntries()
         {
             var game = World.Start();
+            var player = Net.Me;
             GenerateBots(game);
+            Assert.Same(player, Net.Me);
+            World.Restart();
+            Assert.Same(player, Net.Me);
             var records = NakamaServer.Records(Net.Prestige);
             Assert.Equal(Enumerable.Range(0, 210).Select(i => $"Test User {i}"), records.Select(r => Meta(r).DisplayName).OrderBy(n => int.Parse(n.Substring(10))));
             Assert.All(records, r => Assert.InRange(r.Score, 1000, 9999));

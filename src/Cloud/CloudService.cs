@@ -242,8 +242,12 @@ namespace Cloud
                         }
 
                         // Resends the stored monthly best just to carry the new name and avatar.
-                        // It sends 0 when none is stored.
+                        // A location with none stored has nothing to carry.
                         var currentScore = ObscuredPrefs.GetInt(PrefNames.LastSendedTowerTop(location.Name), 0);
+                        if (currentScore == 0)
+                        {
+                            continue;
+                        }
                         SendTowerBestResult(currentScore, location.Name, save.PlayerDisplayName, save.SelectedAvatar);
                     }
                 });
@@ -289,17 +293,6 @@ namespace Cloud
         {
             var promise = new Promise<bool>();
             FbLogin()
-                .Catch(e =>
-                {
-                    if (string.Equals(e.Message, FbUserCancelled))
-                    {
-                        promise.Resolve(true);
-                    }
-                    else
-                    {
-                        promise.Reject(e);
-                    }
-                })
                 .Then(GetFbMe)
                 .Then(meResult =>
                 {
@@ -314,7 +307,18 @@ namespace Cloud
 
                     return Promise.Resolved();
                 })
-                .Then(() => { NakamaFacebookLink(promise); });
+                .Then(() => { NakamaFacebookLink(promise); })
+                .Catch(e =>
+                {
+                    if (string.Equals(e.Message, FbUserCancelled))
+                    {
+                        promise.Resolve(true);
+                    }
+                    else
+                    {
+                        promise.Reject(e);
+                    }
+                });
             return promise;
         }
         
@@ -407,8 +411,15 @@ namespace Cloud
         private static IPromise NakamaFacebookLink(Promise<bool> promise)
         {
             Debug.Log("NakamaFacebookLink start");
+            Action linked = () =>
+            {
+                PersistentSingleton<EventManager>.Instance.TriggerEvent(new FacebookLoginSuccess());
+                Debug.Log("Facebook linked");
+                CheckOnlineSaves();
+                promise.Resolve(false);
+            };
             return new Promise((resolve, reject) => { resolve(); })
-            .Then(() => NakamaClient.Self == null ? NakamaClient.FetchSelf() : Promise.Resolved()).Then(() => 
+            .Then(NakamaClient.FetchSelf).Then(() => 
             {
                 if (string.IsNullOrEmpty(NakamaClient.Self.FacebookId))
                 {
@@ -422,6 +433,7 @@ namespace Cloud
                 }
                 return NakamaClient.UnlinkFacebook().Then(NakamaClient.LinkFacebook);
             })
+            .Then(linked)
             .Catch(exception =>
             {
                 // UserLinkInuse means this Facebook id already belongs to another Nakama account.
@@ -432,11 +444,7 @@ namespace Cloud
                 {
                     NakamaClient.Disconnect();
                     NakamaClient.FacebookLogin()
-                        .Then(() =>
-                        {
-                            promise.Resolve(false);
-                            PersistentSingleton<EventManager>.Instance.TriggerEvent(new FacebookLoginSuccess());
-                        })
+                        .Then(linked)
                         .Catch(linkException =>
                         {
                             if (linkException is NakamaException nakamaLinkException)
@@ -456,15 +464,6 @@ namespace Cloud
                     FacebookLogout();
                     promise.Reject(exception);
                 }
-            })
-            .Then(() =>
-            {
-                // Runs after the Catch, including after a handled failure, so the promise may
-                // already have been settled by the time this resolves it.
-                PersistentSingleton<EventManager>.Instance.TriggerEvent(new FacebookLoginSuccess());
-                Debug.Log("Facebook linked");
-                CheckOnlineSaves();
-                promise.Resolve(false);
             });
         }
 
@@ -475,6 +474,8 @@ namespace Cloud
         {
             FB.LogOut();
             NakamaClient.Disconnect();
+            // The stored session may be the Facebook account's, so the device id logs in instead.
+            ObscuredPrefs.DeleteKey(PrefNames.NakamaSessionKey);
             return NakamaClient.DeviceLogin();
         }
 
@@ -656,18 +657,18 @@ namespace Cloud
                         promise.Resolve(new KeyValuePair<string, Sprite>(fbId, null));
                     }
                 });
-            // Rejects after 5000 ms if Facebook has not answered. A System.Timers.Timer raises
-            // Elapsed on a thread-pool thread, not Unity's main thread. AutoReset false makes it
-            // fire once.
+            // Resolves with a null sprite after 5000 ms if Facebook has not answered. A
+            // System.Timers.Timer raises Elapsed on a thread-pool thread, not Unity's main thread.
+            // AutoReset false makes it fire once.
             var timer = new Timer(5000);
             timer.AutoReset = false;
             timer.Elapsed += (sender, args) =>
             {
-                // Only a pending promise is rejected, so a late timer does not settle one that has
+                // Only a pending promise is resolved, so a late timer does not settle one that has
                 // already resolved.
                 if (promise.CurState == PromiseState.Pending)
                 {
-                    promise.Reject(new TimeoutException());
+                    promise.Resolve(new KeyValuePair<string, Sprite>(fbId, null));
                 }
             };
             timer.Start();
@@ -1051,7 +1052,9 @@ namespace Cloud
                 "US",
                 "GB",
             };
-            // Drops the player's own session so each test id below can log in separately.
+            // Drops the player's own session so each test id below can log in separately; it is
+            // put back after the last one.
+            var playerSession = ObscuredPrefs.GetString(PrefNames.NakamaSessionKey);
             NakamaClient.Disconnect();
 
             yield return null;
@@ -1077,6 +1080,9 @@ namespace Cloud
                 yield return new WaitUntil(() => !wait);
             }
 
+            NakamaClient.Disconnect();
+            ObscuredPrefs.SetString(PrefNames.NakamaSessionKey, playerSession);
+            NakamaClient.AutoLogin();
             yield return null;
             Debug.Log("Complete");
         }

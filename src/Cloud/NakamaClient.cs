@@ -121,11 +121,10 @@ namespace Cloud
                 Debug.LogErrorFormat("{0}\n{1}", e.Message, e.StackTrace);
             }
 
-            // Finished clocks are collected first and removed afterwards. Removing them from
-            // _timers inside the foreach would throw, because the list would change during
-            // enumeration.
+            // Finished clocks are collected first and removed afterwards. The loop runs over a
+            // copy, because an expiring clock's handlers may send requests that add clocks.
             List<Clock> donned = new List<Clock>();
-            foreach (var clock in _timers)
+            foreach (var clock in _timers.ToArray())
             {
                 // deltaTime is in whatever unit the caller passes. With per-frame seconds, the 5
                 // set in HandleTimeout means about five seconds.
@@ -779,6 +778,11 @@ namespace Cloud
         /// </summary>
         public static IPromise<LeaderboardData> LoadMeInLeaderboard(string leaderboardId, bool isPrestige)
         {
+            // The request names the player, so when offline it is built only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => LoadMeInLeaderboard(leaderboardId, isPrestige));
+            }
             var promise = new Promise<LeaderboardData>();
             var messageBuilder = new NLeaderboardRecordsListMessage.Builder(leaderboardId);
             var leaderboardRequest = messageBuilder
@@ -808,11 +812,6 @@ namespace Cloud
                     promise.Reject(new NakamaException(error));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-
             return promise;
         }
 
@@ -1052,6 +1051,11 @@ namespace Cloud
         /// </summary>
         public static IPromise<string> ReadBucketValue(string bucket, string collection, string record)
         {
+            // The request names the player, so when offline it is built only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => ReadBucketValue(bucket, collection, record));
+            }
             Debug.Log("Read cloud storage start");
             var promise = new Promise<string>();
             var nStorageFetchMessage = new NStorageFetchMessage.Builder()
@@ -1078,11 +1082,6 @@ namespace Cloud
                     promise.Reject(new NakamaException(error));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-
             return promise;
         }
     }

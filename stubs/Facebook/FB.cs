@@ -14,6 +14,9 @@ namespace Facebook.Unity
 
         public static bool IsInitialized { get; private set; }
 
+        /// <summary>Graph queries that get no answer, as over a network that drops them: none unless a test adds one.</summary>
+        public static readonly List<string> Unanswered = new List<string>();
+
         public static bool IsLoggedIn
         {
             get { return AccessToken.CurrentAccessToken != null; }
@@ -61,6 +64,10 @@ namespace Facebook.Unity
         /// <summary>Answers "/me" with id and name, and "/&lt;id&gt;/picture?..." with a blank 150x150 texture.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
         {
+            if (Unanswered.Exists(query.Contains))
+            {
+                return;
+            }
             var token = AccessToken.CurrentAccessToken;
             var result = new FacebookResult();
             if (token == null)
@@ -88,6 +95,7 @@ namespace Facebook.Unity
         {
             IsInitialized = false;
             AccessToken.CurrentAccessToken = null;
+            Unanswered.Clear();
         }
 
         /// <summary>The mobile-only dialogs.</summary>
