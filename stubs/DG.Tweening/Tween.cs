@@ -65,11 +65,6 @@ namespace DG.Tweening
             _paused = true;
         }
 
-        public void Play()
-        {
-            _paused = false;
-        }
-
         /// <summary>
         /// Stops the tween; with complete, it first jumps to its end and calls OnComplete.
         /// </summary>

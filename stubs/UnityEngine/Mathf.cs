@@ -20,11 +20,6 @@ namespace UnityEngine
             return a < b ? a : b;
         }
 
-        public static float Min(float a, float b)
-        {
-            return a < b ? a : b;
-        }
-
         public static int FloorToInt(float f)
         {
             return (int) Math.Floor(f);

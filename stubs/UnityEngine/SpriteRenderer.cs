@@ -12,10 +12,10 @@ namespace UnityEngine
             {
                 if (sprite == null)
                 {
-                    return new Bounds(transform.position, Vector3.zero);
+                    return new Bounds(Vector3.zero);
                 }
                 var size = new Vector3(sprite.rect.width / sprite.pixelsPerUnit, sprite.rect.height / sprite.pixelsPerUnit, 0);
-                return new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale));
+                return new Bounds(Vector3.Scale(size, transform.lossyScale));
             }
         }
     }

@@ -46,20 +46,12 @@ namespace UnityEngine
 
         public void SetParent(Transform newParent)
         {
-            SetParent(newParent, true);
-        }
-
-        public void SetParent(Transform newParent, bool worldPositionStays)
-        {
             var wasLive = gameObject.Live;
             var world = position;
             _parent?.children.Remove(this);
             _parent = newParent;
             _parent?.children.Add(this);
-            if (worldPositionStays)
-            {
-                position = world;
-            }
+            position = world;
             Engine.LiveChanged(gameObject, wasLive);
         }
 
