@@ -33,14 +33,15 @@ namespace Host
         }
 
         /// <summary>
-        /// One frame; in real time it waits for the frame's time and passes the time taken.
+        /// One frame; in real time it waits for the frame's time and passes the time taken. Returns
+        /// the time the frame passed.
         /// </summary>
-        public void Tick()
+        public float Tick()
         {
             if (!_realTime)
             {
                 Engine.Frame(FrameTime);
-                return;
+                return FrameTime;
             }
             var sleep = FrameTime - (float) _clock.Elapsed.TotalSeconds;
             if (sleep > 0)
@@ -50,13 +51,18 @@ namespace Host
             var deltaTime = Math.Min((float) _clock.Elapsed.TotalSeconds, 0.1f);
             _clock.Restart();
             Engine.Frame(deltaTime);
+            return deltaTime;
         }
 
+        /// <summary>
+        /// Frames until their times add up to the seconds asked for.
+        /// </summary>
         public void Wait(float seconds)
         {
-            for (var frames = (int) Math.Ceiling(seconds / FrameTime); frames > 0 && !Engine.QuitRequested; frames--)
+            double passed = 0;
+            while (passed < seconds && !Engine.QuitRequested)
             {
-                Tick();
+                passed += Tick();
             }
         }
 
@@ -95,7 +101,7 @@ namespace Host
                     bonus.SetUsed();
                     break;
                 case "type":
-                    Keyboard().Submit(line.Substring(line.IndexOf("type", StringComparison.Ordinal) + 5));
+                    Keyboard().Submit(line.Substring(Math.Min(line.Length, line.IndexOf("type", StringComparison.Ordinal) + 5)));
                     break;
                 case "cancel":
                     Keyboard().Cancel();
@@ -112,12 +118,24 @@ namespace Host
                 case "event":
                     PersistentSingleton<EventManager>.Instance.TriggerEvent(GameEvent(words));
                     break;
+                case "avatars":
+                    // As the avatars screen shows them; showing an unlocked one marks it seen.
+                    foreach (var avatar in Avatars())
+                    {
+                        Console.WriteLine($"{avatar.SystemName}: {(avatar.Unlocked ? "unlocked" : "locked")}{(avatar.NewToUser ? ", new" : "")}, " +
+                                          $"price {avatar.PriceToUnlock}, sprite {avatar.Sprite.name}");
+                        if (avatar.Unlocked)
+                        {
+                            avatar.SetAsSeen();
+                        }
+                    }
+                    break;
                 case "quit":
                     Engine.Quit();
                     break;
                 default:
                     Console.WriteLine("Commands: wait <seconds>, tap, type <text>, cancel, click <Component> <Method> [args], " +
-                                      "focus on|off, pause on|off, event <Name> [args], quit");
+                                      "focus on|off, pause on|off, event <Name> [args], avatars, quit");
                     break;
             }
         }
@@ -155,11 +173,37 @@ namespace Host
                 case "WonderWorkersUsed":
                     return new WonderWorkersUsedEvent(int.Parse(words[2]));
                 case "AvatarSelect":
-                    var secret = ResourceLoader.GetData<AvatarList>("Avatars/SecretAvatars").Avatars.Array;
-                    return new AvatarSelectEvent(Array.Find(secret, a => a.SystemName == words[2]) ?? new AvatarData {SystemName = words[2]});
+                    var avatar = Avatar(words[2]);
+                    return avatar.Unlocked ? new AvatarSelectEvent(avatar) : throw new ArgumentException($"avatar {avatar.SystemName} is locked");
+                case "AvatarPurchase":
+                    var paid = Avatar(words[2]);
+                    return paid.NeedToBuy ? new AvatarPurchaseEvent(paid) : throw new ArgumentException($"avatar {paid.SystemName} is not for sale");
                 default:
                     throw new ArgumentException($"unknown event {words[1]}");
             }
+        }
+
+        /// <summary>
+        /// The avatars screen's avatars: the regular ones, then the secret ones.
+        /// </summary>
+        private static IEnumerable<AvatarData> Avatars()
+        {
+            return ResourceLoader.GetData<AvatarList>("Avatars/RegularAvatars").Avatars.Array
+                .Concat(ResourceLoader.GetData<AvatarList>("Avatars/SecretAvatars").Avatars.Array);
+        }
+
+        private static AvatarData Avatar(string name)
+        {
+            return Avatars().FirstOrDefault(a => a.SystemName == name) ?? throw new ArgumentException($"no avatar {name}");
+        }
+
+        /// <summary>
+        /// An argument as a value of the type asked for: an enum by name, the rest as Convert reads
+        /// them.
+        /// </summary>
+        public static object Parse(string text, Type type)
+        {
+            return type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -178,7 +222,7 @@ namespace Host
                 target = find.Invoke(null, null) ?? throw new InvalidOperationException($"no {componentName} in the scene");
             }
             var parameters = method.GetParameters();
-            var values = args.Select((a, i) => Convert.ChangeType(a, parameters[i].ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            var values = args.Select((a, i) => Parse(a, parameters[i].ParameterType)).ToArray();
             var result = method.Invoke(target, values);
             var promiseType = result?.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IPromise<>));
             if (promiseType != null)
