@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop: not part of the engine's API. The host and the tests
-// drive frames, application messages and a reset through it.
+// drive frames, application messages and a reset through it, and the host asks it what still runs.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -62,6 +62,14 @@ namespace UnityEngine
                     Coroutines.Remove(coroutine);
                 }
             }
+        }
+
+        /// <summary>
+        /// Whether a coroutine of this behaviour is still running.
+        /// </summary>
+        public static bool Running(MonoBehaviour owner)
+        {
+            return Coroutines.Exists(c => ReferenceEquals(c.Owner, owner));
         }
 
         public static void Run(int frames, float deltaTime)
