@@ -203,13 +203,13 @@ namespace Tests
         {
             var game = Due(1);
             WaitForBonus(game);
-            game.Wait(3.1f);
-            Assert.True(Unused);
-            Assert.InRange(SecondsToNext, 14.5, 45);
-            WaitForBonus(game);
             game.Execute("tap");
             Assert.False(Unused);
             Assert.InRange(SecondsToNext, 29.5, 90);
+            WaitForBonus(game);
+            game.Wait(3.1f);
+            Assert.True(Unused);
+            Assert.InRange(SecondsToNext, 14.5, 45);
         }
 
         [Fact]
@@ -233,6 +233,16 @@ namespace Tests
             var position = OnScreen.transform.position;
             game.Wait(5);
             Assert.Equal(position, OnScreen.transform.position);
+        }
+
+        [Fact]
+        public void APauseWithNothingOnScreenDoesNotHoldTheNextBonus()
+        {
+            var game = Due(1);
+            game.Execute("click ClickBonusSpawner PauseTween");
+            WaitForBonus(game);
+            game.Wait(3.1f);
+            Assert.Null(OnScreen);
         }
 
         // The tap
@@ -265,6 +275,17 @@ namespace Tests
             game.Execute("tap");
             bonus.SetUsed();
             Assert.Single(used);
+        }
+
+        [Fact]
+        public void ATappedBonusPaysGemsToTheSaveAndCoinsToTheLocation()
+        {
+            var game = Tapped(new ClickBonusGems(7));
+            Spawner.SpawnCustomBonus(new ClickBonusCoins(12.5));
+            game.Execute("tap");
+            World.Restart();
+            Assert.Equal(7, Save.Gems);
+            Assert.Equal(12.5, Save.GetLocation("Megapolis").Capital);
         }
 
         // The feedback

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ClickBonuses;
 using Cloud;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Events;
@@ -59,6 +60,7 @@ namespace Saves
             _eventManager.AddListener<AvatarPurchaseEvent>(OnAvatarPurchase);
             _eventManager.AddListener<GameOverEvent>(OnGameOver);
             _eventManager.AddListener<VideoAdRewardEvent>(OnVideoAdReward);
+            _eventManager.AddListener<ClickBonusUsedEvent>(OnClickBonusUsed);
         }
 
         private void OnDisable()
@@ -68,6 +70,7 @@ namespace Saves
             _eventManager.RemoveListener<AvatarPurchaseEvent>(OnAvatarPurchase);
             _eventManager.RemoveListener<GameOverEvent>(OnGameOver);
             _eventManager.RemoveListener<VideoAdRewardEvent>(OnVideoAdReward);
+            _eventManager.RemoveListener<ClickBonusUsedEvent>(OnClickBonusUsed);
         }
 
         private void OnDisplayNameChanged(DisplayNameChanged e)
@@ -122,6 +125,24 @@ namespace Saves
         private void OnVideoAdReward(VideoAdRewardEvent e)
         {
             GetLastSave().VideoAdCount++;
+            Save();
+        }
+
+        /// <summary>
+        /// Pays a gems bonus to Gems and a coins bonus to the current location's Capital; the tower
+        /// and upgrade bonuses belong to parts not in this code.
+        /// </summary>
+        private void OnClickBonusUsed(ClickBonusUsedEvent e)
+        {
+            var save = GetLastSave();
+            if (e.Bonus is ClickBonusGems gems)
+            {
+                save.Gems += gems.Gems;
+            }
+            else if (e.Bonus is ClickBonusCoins coins)
+            {
+                save.GetLocation(PersistentSingleton<DataShareSystem>.Instance.CurrentLocation.Name).Capital += coins.Value;
+            }
             Save();
         }
     }

@@ -19,7 +19,6 @@ namespace Utils
         private readonly Dictionary<GameObject, GameObject> _pool = new Dictionary<GameObject, GameObject>();
         private readonly Dictionary<GameObject, float> _timeLeft = new Dictionary<GameObject, float>();
         private readonly Dictionary<GameObject, Tween> _tweens = new Dictionary<GameObject, Tween>();
-        private bool _paused;
 
         /// <summary>
         /// A null prefab, a negative lifetime or a negative spawn point is chosen at random.
@@ -51,9 +50,12 @@ namespace Utils
             return spawned;
         }
 
+        /// <summary>
+        /// Holds the objects on screen until KillAll; objects shown later run their lifetime.
+        /// </summary>
         public void PauseAll()
         {
-            _paused = true;
+            _timeLeft.Clear();
             foreach (var tween in _tweens.Values)
             {
                 tween.Pause();
@@ -62,8 +64,7 @@ namespace Utils
 
         public void KillAll()
         {
-            _paused = false;
-            foreach (var spawned in new List<GameObject>(_timeLeft.Keys))
+            foreach (var spawned in new List<GameObject>(_tweens.Keys))
             {
                 Hide(spawned);
             }
@@ -71,10 +72,6 @@ namespace Utils
 
         private void Update()
         {
-            if (_paused)
-            {
-                return;
-            }
             foreach (var spawned in new List<GameObject>(_timeLeft.Keys))
             {
                 _timeLeft[spawned] -= Time.deltaTime;
@@ -96,7 +93,6 @@ namespace Utils
                 }
             }
             var created = Instantiate(prefab);
-            created.SetActive(false);
             created.transform.SetParent(transform);
             _pool.Add(created, prefab);
             return created;
