@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -202,7 +203,7 @@ namespace Tests
             game = Net.NewInstall();
             var second = Net.Me;
             Assert.NotSame(first, second);
-            var raised = new System.Collections.Generic.List<string>();
+            var raised = new List<string>();
             PersistentSingleton<EventManager>.Instance.AddListener<FacebookLoginSuccess>(e => raised.Add(NakamaClient.Self.Id));
 
             Assert.False(Net.FacebookLogin(game, "A"));
