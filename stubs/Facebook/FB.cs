@@ -6,13 +6,16 @@ using UnityEngine;
 
 namespace Facebook.Unity
 {
-    /// <summary>Init, login as the test user named by FB_TEST_USER, Graph queries and invites; callbacks run at once.</summary>
+    /// <summary>Init, login as the test users that FB_TEST_USER lists, Graph queries and invites; callbacks run at once.</summary>
     public static class FB
     {
         private const string DefaultUserId = "100000000000001";
         private const string LogPrefix = "[Facebook stand-in] ";
 
         public static bool IsInitialized { get; private set; }
+
+        /// <summary>Logins so far: each one signs in the next id of FB_TEST_USER's list.</summary>
+        private static int _logins;
 
         /// <summary>Graph queries that get no answer, as over a network that drops them: none unless a test adds one.</summary>
         public static readonly List<string> Unanswered = new List<string>();
@@ -39,7 +42,8 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
-            var userId = Environment.GetEnvironmentVariable("FB_TEST_USER");
+            var ids = (Environment.GetEnvironmentVariable("FB_TEST_USER") ?? "").Split(',');
+            var userId = ids[Math.Min(_logins++, ids.Length - 1)].Trim();
             if (userId == "cancel")
             {
                 AccessToken.CurrentAccessToken = null;
@@ -94,6 +98,7 @@ namespace Facebook.Unity
         public static void Reset()
         {
             IsInitialized = false;
+            _logins = 0;
             AccessToken.CurrentAccessToken = null;
             Unanswered.Clear();
         }
