@@ -97,7 +97,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AnExpiredSessionLogsInByDeviceWithoutProfileWrites()
+        public void AnExpiredSessionLogsInByDeviceWithoutProfileWritesAnUnreadableOneFails()
         {
             World.Start();
             var user = Net.Me;
@@ -110,6 +110,10 @@ namespace Tests
             Assert.Equal(0, Net.Logged("register"));
             Assert.Equal(0, Net.Logged("Start update"));
             Assert.Equal(0, Net.Logged("Location update"));
+
+            PlayerPrefs.SetString(PrefNames.NakamaSessionKey, "not-a-token");
+            var game = World.Restart();
+            Assert.IsType<FormatException>(Assert.ThrowsAny<Exception>(() => Net.Get(game, NakamaClient.DeviceLogin())));
         }
 
         [Fact]
@@ -262,6 +266,8 @@ namespace Tests
             game.Execute("event GameOver 5");
             game.Wait(0.2f);
             Assert.Equal(1, CloudSaveRecord.FromJson(Net.CloudSave).TowerGamesCount);
+            NakamaClient.Disconnect();
+            Assert.Equal(1, Net.Get(game, CloudService.LoadOnlineSave()).Key.TowerGamesCount);
 
             Net.WriteCloudSave(game, new OnlineSaveData {DeviceId = "another", Gems = 500, PlayerDisplayName = "Cloud City"});
             game.Execute("focus on");

@@ -51,6 +51,11 @@ namespace Tests
             Assert.Equal((Net.Me.Id, 11L, "Player"), (record.OwnerId, record.Score, Meta(record).DisplayName));
             Assert.Equal(11, PlayerPrefs.GetInt(PrefNames.LastSendedTowerTop("Megapolis")));
             Assert.Equal(ThisMonth, PlayerPrefs.GetString(PrefNames.LastSendedTowerTopDate("Megapolis")));
+
+            NakamaClient.Disconnect();
+            game.Execute("event GameOver 20");
+            game.Wait(0.2f);
+            Assert.Equal(19L, Assert.Single(NakamaServer.Records(Net.Megapolis)).Score);
         }
 
         [Fact]

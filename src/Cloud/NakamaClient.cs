@@ -417,6 +417,7 @@ namespace Cloud
             catch (Exception e)
             {
                 Debug.LogErrorFormat("{0}\n{1}", e.Message, e.StackTrace);
+                promise.Reject(e);
             }
 
             return promise;
@@ -540,10 +541,14 @@ namespace Cloud
             // stored false therefore means the last name change has not been confirmed by the
             // server.
             ObscuredPrefs.SetBool(PrefNames.CloudNameUpdated, false);
+            // A request sent while offline is lost, so it is sent only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => UpdateDisplayName(playerDisplayName));
+            }
             var selfUpdateMessage = new NSelfUpdateMessage.Builder()
                 .Fullname(playerDisplayName)
                 .Build();
-            // The request is sent before the connection check below.
             _client.Send(
                 selfUpdateMessage,
                 (done) =>
@@ -558,13 +563,6 @@ namespace Cloud
                     promise.Reject(new NakamaException(error));
                 });
             HandleTimeout(promise);
-            // When offline, the caller gets a promise that waits for AutoLogin and then for this
-            // same request's result.
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-
             return promise;
         }
 
@@ -574,6 +572,11 @@ namespace Cloud
             var promise = new Promise();
             // Same pattern as the name flag: it stays false until the server confirms the avatar.
             ObscuredPrefs.SetBool(PrefNames.CloudAvatarUpdated, false);
+            // A request sent while offline is lost, so it is sent only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => UpdateAvatar(selectedAvatar));
+            }
             var selfUpdateMessage = new NSelfUpdateMessage.Builder()
                 .AvatarUrl(selectedAvatar)
                 .Build();
@@ -591,11 +594,6 @@ namespace Cloud
                     promise.Reject(new NakamaException(error));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-
             return promise;
         }
 
@@ -606,6 +604,11 @@ namespace Cloud
             if (!FB.IsLoggedIn)
             {
                 return Promise.Rejected(new Exception("NoFbLogin"));
+            }
+            // A request sent while offline is lost, so it is sent only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => UpdateFacebookMetadata(fbId));
             }
             var promise = new Promise();
             var json = new CloudUserMetadata(fbId).ToJson();
@@ -626,16 +629,16 @@ namespace Cloud
                     promise.Reject(new NakamaException(error));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-
             return promise;
         }
 
         public static IPromise UpdateLocation(string location)
         {
+            // A request sent while offline is lost, so it is sent only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => UpdateLocation(location));
+            }
             Debug.Log("Location update start");
             var promise = new Promise();
             var selfUpdateMessage = new NSelfUpdateMessage.Builder()
@@ -654,11 +657,6 @@ namespace Cloud
                     promise.Reject(new NakamaException(error));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-
             return promise;
         }
 
@@ -673,6 +671,11 @@ namespace Cloud
 
         public static IPromise SetLeaderboardValue(string leaderboardId, long value, string displayName, string avatar, string location)
         {
+            // A request sent while offline is lost, so it is sent only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => SetLeaderboardValue(leaderboardId, value, displayName, avatar, location));
+            }
             Debug.LogFormat("Senging prestige: {0} from `{1}`:`{2}`", value, displayName, avatar);
             var promise = new Promise();
             // The score is written with Best, together with the location and a metadata JSON
@@ -695,16 +698,16 @@ namespace Cloud
                     promise.Reject(new NakamaException(error));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-
             return promise;
         }
 
         public static IPromise<List<LeaderboardData>> LoadLeaderboard(string leaderboardId, int limit, List<string> owners, bool isPrestige)
         {
+            // A request sent while offline is lost, so it is sent only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => LoadLeaderboard(leaderboardId, limit, owners, isPrestige));
+            }
             Debug.Log("LoadLeaderboard start");
             // Each page is capped at 100 records. For example, a limit of 250 asks for 100.
             var maxLimit = Mathf.Min(limit, 100);
@@ -764,11 +767,6 @@ namespace Cloud
                     promise.Reject(new NakamaException(error));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-
             return promise;
         }
 
@@ -864,6 +862,11 @@ namespace Cloud
 
         public static IPromise<List<FbUser>> LoadFriends()
         {
+            // A request sent while offline is lost, so it is sent only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => LoadFriends());
+            }
             var promise = new Promise<List<FbUser>>();
             var message = NFriendsListMessage.Default();
             _client.Send(message,
@@ -897,16 +900,16 @@ namespace Cloud
                     promise.Reject(new NakamaException(friendsRequestError));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-
             return promise;
         }
 
         public static IPromise LinkFacebook()
         {
+            // A request sent while offline is lost, so it is sent only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => LinkFacebook());
+            }
             Debug.Log("LinkFacebook start");
             var promise = new Promise();
             // Uses the current Facebook access token. The server reports success as a bool, and
@@ -933,16 +936,16 @@ namespace Cloud
                     promise.Reject(new NakamaException(linkError));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-            
             return promise;
         }
 
         public static IPromise LinkDevice(string deviceId)
         {
+            // A request sent while offline is lost, so it is sent only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => LinkDevice(deviceId));
+            }
             Debug.Log("LinkDevice start");
             var promise = new Promise();
             var linkDeviceMessage = NSelfLinkMessage.Device(deviceId);
@@ -967,11 +970,6 @@ namespace Cloud
                     promise.Reject(new NakamaException(linkError));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-            
             return promise;
         }
 
@@ -985,6 +983,11 @@ namespace Cloud
             {
                 promise.Resolve();
                 return promise;
+            }
+            // A request sent while offline is lost, so it is sent only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => UnlinkFacebook());
             }
             var unlinkFacebookMessage = NSelfUnlinkMessage.Facebook(Self.FacebookId);
             _client.Send(
@@ -1008,16 +1011,16 @@ namespace Cloud
                     promise.Reject(new NakamaException(unlinkError));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-
             return promise;
         }
 
         public static IPromise WriteBucketValue(string bucket, string collection, string record, string value)
         {
+            // A request sent while offline is lost, so it is sent only after the login.
+            if (!Connected)
+            {
+                return AutoLogin().Then(() => WriteBucketValue(bucket, collection, record, value));
+            }
             Debug.Log("Write to cloud storage start");
             var promise = new Promise();
             var storageWavyMessage = new NStorageWriteMessage.Builder()
@@ -1036,11 +1039,6 @@ namespace Cloud
                     promise.Reject(new NakamaException(error));
                 });
             HandleTimeout(promise);
-            if (!Connected)
-            {
-                return AutoLogin().Then(() => promise);
-            }
-
             return promise;
         }
 

@@ -4,11 +4,10 @@ using System.Collections.Generic;
 
 namespace Nakama
 {
-    /// <summary>Answers wait in a queue until ExecuteActions; messages sent while not connected wait until a Connect succeeds.</summary>
+    /// <summary>Answers wait in a queue until ExecuteActions; a message sent while not connected is lost, as on a closed socket.</summary>
     public class NManagedClient
     {
         private readonly Queue<Action> _answers = new Queue<Action>();
-        private readonly List<Action> _outbox = new List<Action>();
         private string _userId;
 
         public NManagedClient(INClient client)
@@ -33,15 +32,6 @@ namespace Nakama
             _userId = NakamaServer.Connect(session.Token);
             var connected = _userId != null;
             _answers.Enqueue(() => callback(connected));
-            if (connected)
-            {
-                var waiting = _outbox.ToArray();
-                _outbox.Clear();
-                foreach (var send in waiting)
-                {
-                    send();
-                }
-            }
         }
 
         /// <summary>A close the client asks for itself is known at once: OnDisconnect runs before this returns.</summary>
@@ -69,7 +59,6 @@ namespace Nakama
             var userId = _userId;
             if (userId == null)
             {
-                _outbox.Add(() => Send(message, callback, errback));
                 return;
             }
             Answer(() => message.Execute(NakamaServer.User(userId)), callback, errback);

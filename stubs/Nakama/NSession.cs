@@ -4,7 +4,7 @@ using System.Text.Json;
 
 namespace Nakama
 {
-    /// <summary>A session read back from its token (base64 JSON of user id and expiry; a malformed one has no Id and is expired).</summary>
+    /// <summary>A session read back from its token (base64 JSON of user id and expiry; a malformed one can't be read and throws).</summary>
     public class NSession : INSession
     {
         private NSession()
@@ -25,17 +25,10 @@ namespace Nakama
         public static INSession Restore(string token)
         {
             var session = new NSession { Token = token };
-            try
+            using (var json = JsonDocument.Parse(Convert.FromBase64String(token)))
             {
-                using (var json = JsonDocument.Parse(Convert.FromBase64String(token)))
-                {
-                    session.ExpiresAt = json.RootElement.GetProperty("exp").GetInt64();
-                    session.Id = json.RootElement.GetProperty("uid").GetString();
-                }
-            }
-            catch (Exception)
-            {
-                session.ExpiresAt = 0;
+                session.ExpiresAt = json.RootElement.GetProperty("exp").GetInt64();
+                session.Id = json.RootElement.GetProperty("uid").GetString();
             }
             return session;
         }
