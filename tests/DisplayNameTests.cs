@@ -56,7 +56,10 @@ namespace Tests
             var changes = new List<DisplayNameChanged>();
             PersistentSingleton<EventManager>.Instance.AddListener<DisplayNameChanged>(changes.Add);
             Rename(game, "type    ");
-            Rename(game, "cancel");
+            game.Execute("click DisplayNameText ChangeName");
+            TouchScreenKeyboard.Current.text = "Abandoned";
+            game.Execute("cancel");
+            game.Wait(0.5f);
             Assert.Empty(changes);
             Assert.Equal("Player", Label);
         }

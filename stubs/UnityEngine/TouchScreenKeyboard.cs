@@ -11,6 +11,9 @@ namespace UnityEngine
 
         public string text { get; set; }
 
+        /// <summary>
+        /// True once the keyboard is closed, by a submit or a cancel.
+        /// </summary>
         public bool done { get; private set; }
 
         public bool wasCanceled { get; private set; }
@@ -32,6 +35,7 @@ namespace UnityEngine
         public void Cancel()
         {
             wasCanceled = true;
+            done = true;
             Close();
         }
 

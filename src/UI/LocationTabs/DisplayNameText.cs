@@ -43,7 +43,7 @@ namespace UI.LocationTabs
         private void Update()
         {
             if (_keyboard == null) return;
-            if (_keyboard.done)
+            if (_keyboard.done && !_keyboard.wasCanceled)
             {
                 var text = _keyboard.text.Trim();
                 // Cleared before the empty check so a blank entry also stops polling, and the name
