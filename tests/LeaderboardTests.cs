@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Cloud;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Facebook.Unity;
@@ -218,8 +217,7 @@ namespace Tests
             FacebookUser(game, "me", null);
             FB.Unanswered.Add("/F2/picture");
             var friends = CloudService.LoadFriendsLeaderboard();
-            game.Wait(0.2f);
-            Thread.Sleep(5500);
+            game.Wait(5.5f);
             Assert.Equal("F1", Assert.Single(Net.Get(game, friends)).FacebookId);
         }
 

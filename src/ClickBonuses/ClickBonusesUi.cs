@@ -30,6 +30,7 @@ namespace ClickBonuses
         public Price ShowValue;
 
         private CanvasGroup _currencyGroup;
+        private Tween _hideTween;
         private EventManager _eventManager;
 
         private void Awake()
@@ -132,7 +133,9 @@ namespace ClickBonuses
             // The fade-in runs first; the fade-out starts after TimeBeforeHide (default 1.5 s, so
             // visible about 1.8 s in total) and then deactivates the panel.
             _currencyGroup.DOFade(1, 0.3f);
-            _currencyGroup.DOFade(0, 0.3f).SetDelay(TimeBeforeHide).OnComplete(() =>
+            // An earlier popup's pending fade-out would hide this one too early.
+            _hideTween?.Kill();
+            _hideTween = _currencyGroup.DOFade(0, 0.3f).SetDelay(TimeBeforeHide).OnComplete(() =>
                                                                          {
                                                                              _currencyGroup.gameObject.SetActive(false);
                                                                          });

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Timers;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Enums;
 using Events;
@@ -88,6 +87,11 @@ namespace Cloud
             // The Nakama client's queued work is driven from the main thread here once per frame,
             // so its callbacks can touch Unity objects.
             NakamaClient.ExecuteActions(Time.deltaTime);
+            foreach (var timer in AvatarTimers.ToArray())
+            {
+                timer.Update(Time.deltaTime);
+            }
+            AvatarTimers.RemoveAll(timer => timer.IsDone);
             // Update can run before Start has created the clock.
             if (null != _prestigeSendingTimer)
             {
@@ -242,9 +246,11 @@ namespace Cloud
                         }
 
                         // Resends the stored monthly best just to carry the new name and avatar.
-                        // A location with none stored has nothing to carry.
+                        // A location with none stored, or one stored in an earlier month, has
+                        // nothing to carry.
                         var currentScore = ObscuredPrefs.GetInt(PrefNames.LastSendedTowerTop(location.Name), 0);
-                        if (currentScore == 0)
+                        var sentMonth = ObscuredPrefs.GetString(PrefNames.LastSendedTowerTopDate(location.Name), string.Empty);
+                        if (currentScore == 0 || sentMonth != $"{DateTime.UtcNow.Month}_{DateTime.UtcNow.Year}")
                         {
                             continue;
                         }
@@ -622,6 +628,11 @@ namespace Cloud
         }
 
         /// <summary>
+        /// The pictures' timeouts, run by Update on the main thread.
+        /// </summary>
+        private static readonly List<Clock> AvatarTimers = new List<Clock>();
+
+        /// <summary>
         /// Always resolves with the id as key. The value is a sprite, or null on error or when
         /// there is no texture, so one bad avatar does not fail the whole friends list.
         /// </summary>
@@ -635,6 +646,11 @@ namespace Cloud
                 HttpMethod.GET, 
                 result =>
                 {
+                    // An answer after the timeout finds the promise already resolved.
+                    if (promise.CurState != PromiseState.Pending)
+                    {
+                        return;
+                    }
                     if (!string.IsNullOrEmpty(result.Error))
                     {
                         Debug.LogErrorFormat("LoadFbAvatar error: {0}", result.Error);
@@ -657,12 +673,11 @@ namespace Cloud
                         promise.Resolve(new KeyValuePair<string, Sprite>(fbId, null));
                     }
                 });
-            // Resolves with a null sprite after 5000 ms if Facebook has not answered. A
-            // System.Timers.Timer raises Elapsed on a thread-pool thread, not Unity's main thread.
-            // AutoReset false makes it fire once.
-            var timer = new Timer(5000);
-            timer.AutoReset = false;
-            timer.Elapsed += (sender, args) =>
+            // Resolves with a null sprite after 5 seconds if Facebook has not answered. The clock
+            // fires once, on the main thread.
+            var timer = new Clock();
+            timer.Reset(5);
+            timer.OnClockExpired += () =>
             {
                 // Only a pending promise is resolved, so a late timer does not settle one that has
                 // already resolved.
@@ -671,7 +686,8 @@ namespace Cloud
                     promise.Resolve(new KeyValuePair<string, Sprite>(fbId, null));
                 }
             };
-            timer.Start();
+            timer.Unpause();
+            AvatarTimers.Add(timer);
             return promise;
         }
         
