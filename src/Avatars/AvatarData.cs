@@ -24,22 +24,22 @@ namespace Avatars
         {
             get
             {
-                var unb = true;
-                var unp = true;
+                var unlockedByPurchase = true;
+                var unlockedByPrestige = true;
 
                 // Secret avatars are unlocked by recording their SystemName in the save's
                 // purchases, the same way as paid ones, even when the price is zero.
                 if (PriceToUnlock > 0 || IsSecret)
                 {
                     var purchases = PersistentSingleton<SaveSystem>.Instance.GetLastSave().Purchases;
-                    unb = System.Array.IndexOf(purchases, SystemName) >= 0;
+                    unlockedByPurchase = System.Array.IndexOf(purchases, SystemName) >= 0;
                 }
 
                 // With no prestige requirement but a location set, the avatar follows that
                 // location's own unlock state.
                 if (PrestigeToUnlock <= 0 && PrestigeLocation != null)
                 {
-                    unp = PrestigeLocation.Unlocked;
+                    unlockedByPrestige = PrestigeLocation.Unlocked;
                 }
                 else if (PrestigeToUnlock > 0)
                 {
@@ -47,15 +47,15 @@ namespace Avatars
                     // across all locations.
                     if (PrestigeLocation == null)
                     {
-                        unp = PersistentSingleton<ScoreSystem>.Instance.AllCrowns >= PrestigeToUnlock;
+                        unlockedByPrestige = PersistentSingleton<ScoreSystem>.Instance.AllCrowns >= PrestigeToUnlock;
                     }
                     else
                     {
-                        unp = PersistentSingleton<ScoreSystem>.Instance.GetCrowns(PrestigeLocation.Name) >= PrestigeToUnlock;
+                        unlockedByPrestige = PersistentSingleton<ScoreSystem>.Instance.GetCrowns(PrestigeLocation.Name) >= PrestigeToUnlock;
                     }
                 }
 
-                return unb && unp;
+                return unlockedByPurchase && unlockedByPrestige;
             }
         }
         

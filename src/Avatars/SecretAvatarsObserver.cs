@@ -105,7 +105,7 @@ namespace Avatars
                 // Array.Find returns null when no avatar has this name, and the following Unlocked
                 // access then throws. The secret list asset has to contain every name used here.
                 var data = Array.Find(SecretAvatars.Avatars.Array,
-                    data1 => string.Equals(data1.SystemName, SadoMazo));
+                    avatar => string.Equals(avatar.SystemName, SadoMazo));
             
                 if (!data.Unlocked)
                 {
@@ -133,7 +133,7 @@ namespace Avatars
 
             if (everythingPurchased)
             {
-                var data = Array.Find(SecretAvatars.Avatars.Array, data1 => string.Equals(data1.SystemName, BlueMonster));
+                var data = Array.Find(SecretAvatars.Avatars.Array, avatar => string.Equals(avatar.SystemName, BlueMonster));
                 if (!data.Unlocked)
                 {
                     PersistentSingleton<EventManager>.Instance.TriggerEvent(new AvatarPurchaseEvent(data));
@@ -162,7 +162,7 @@ namespace Avatars
                 
                 if (_bestScore > MinRecordForAvatar && score > _bestScore)
                 {
-                    var data = Array.Find(SecretAvatars.Avatars.Array, data1 => string.Equals(data1.SystemName, Gmo));
+                    var data = Array.Find(SecretAvatars.Avatars.Array, avatar => string.Equals(avatar.SystemName, Gmo));
             
                     if (!data.Unlocked)
                     {
@@ -177,7 +177,7 @@ namespace Avatars
             // qualifies; the else is safe because the two counts cannot both match.
             if (save.TowerGamesCount == Tower10000Plays)
             {
-                var data = Array.Find(SecretAvatars.Avatars.Array, data1 => string.Equals(data1.SystemName, Leshiy));
+                var data = Array.Find(SecretAvatars.Avatars.Array, avatar => string.Equals(avatar.SystemName, Leshiy));
             
                 if (!data.Unlocked)
                 {
@@ -186,7 +186,7 @@ namespace Avatars
             }
             else if (save.TowerGamesCount == Tower1000Plays)
             {
-                var data = Array.Find(SecretAvatars.Avatars.Array, data1 => string.Equals(data1.SystemName, Zombie));
+                var data = Array.Find(SecretAvatars.Avatars.Array, avatar => string.Equals(avatar.SystemName, Zombie));
             
                 if (!data.Unlocked)
                 {
@@ -199,9 +199,9 @@ namespace Avatars
         {
             Debug.Log(e.CountToday);
             // Fires only when exactly the third use of the day is reported.
-            if (e.CountToday == 3)
+            if (e.CountToday == WorkersPurchasesForAvatar)
             {
-                var data = Array.Find(SecretAvatars.Avatars.Array, data1 => string.Equals(data1.SystemName, Orc));
+                var data = Array.Find(SecretAvatars.Avatars.Array, avatar => string.Equals(avatar.SystemName, Orc));
             
                 if (!data.Unlocked)
                 {
