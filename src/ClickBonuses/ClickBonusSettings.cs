@@ -88,13 +88,13 @@ namespace ClickBonuses
             
             if (noIncome && noBuildings)
             {
-                var bonusCurrent = GemsBonusChance;
-                var bonusMax = bonusCurrent + TowerBonusChance;
+                var gemsEnd = GemsBonusChance;
+                var towerEnd = gemsEnd + TowerBonusChance;
 
                 // Example: gems 2 and tower 1 give a range of 3, so gems come up two times in
                 // three. If both weights are zero, the range is zero and gems are always chosen.
-                var random = UnityEngine.Random.Range(0f, bonusMax);
-                if (random < bonusCurrent)
+                var random = UnityEngine.Random.Range(0f, towerEnd);
+                if (random < gemsEnd)
                 {
                     result = GetGemsBonus();
                 }
@@ -105,16 +105,16 @@ namespace ClickBonuses
             }
             else if (noIncome)
             {
-                var bonusCurrent = GemsBonusChance;
-                var bonusNext = bonusCurrent + TowerBonusChance;
-                var bonusFin = bonusNext + UpgradeBonusChance;
+                var gemsEnd = GemsBonusChance;
+                var towerEnd = gemsEnd + TowerBonusChance;
+                var upgradeEnd = towerEnd + UpgradeBonusChance;
 
-                var random = UnityEngine.Random.Range(0f, bonusFin);
-                if (random < bonusCurrent)
+                var random = UnityEngine.Random.Range(0f, upgradeEnd);
+                if (random < gemsEnd)
                 {
                     result = GetGemsBonus();
                 }
-                else if (random < bonusNext)
+                else if (random < towerEnd)
                 {
                     result = GetTowerBonus();
                 }
@@ -125,16 +125,16 @@ namespace ClickBonuses
             }
             else if (noBuildings)
             {
-                var bonusCurrent = GemsBonusChance;
-                var bonusNext = bonusCurrent + CoinsBonusChance;
-                var bonusFin = bonusNext + TowerBonusChance;
+                var gemsEnd = GemsBonusChance;
+                var coinsEnd = gemsEnd + CoinsBonusChance;
+                var towerEnd = coinsEnd + TowerBonusChance;
 
-                var random = UnityEngine.Random.Range(0f, bonusFin);
-                if (random < bonusCurrent)
+                var random = UnityEngine.Random.Range(0f, towerEnd);
+                if (random < gemsEnd)
                 {
                     result = GetGemsBonus();
                 }
-                else if (random < bonusNext)
+                else if (random < coinsEnd)
                 {
                     result = GetCoinsBonus(cps);
                 }
@@ -145,21 +145,21 @@ namespace ClickBonuses
             }
             else
             {
-                var bonusCurrent = GemsBonusChance;
-                var bonusNext = bonusCurrent + CoinsBonusChance;
-                var bonusAnother = bonusNext + TowerBonusChance;
-                var bonusFin = bonusAnother + UpgradeBonusChance;
+                var gemsEnd = GemsBonusChance;
+                var coinsEnd = gemsEnd + CoinsBonusChance;
+                var towerEnd = coinsEnd + TowerBonusChance;
+                var upgradeEnd = towerEnd + UpgradeBonusChance;
 
-                var random = UnityEngine.Random.Range(0f, bonusFin);
-                if (random < bonusCurrent)
+                var random = UnityEngine.Random.Range(0f, upgradeEnd);
+                if (random < gemsEnd)
                 {
                     result = GetGemsBonus();
                 }
-                else if (random < bonusNext)
+                else if (random < coinsEnd)
                 {
                     result = GetCoinsBonus(cps);
                 }
-                else if (random < bonusAnother)
+                else if (random < towerEnd)
                 {
                     result = GetTowerBonus();
                 }
