@@ -379,7 +379,7 @@ namespace Cloud
             // linked afterwards.
             if (!NakamaClient.Connected)
             {
-                promise.Reject(new Exception("NoInternet"));
+                promise.Reject(new Exception(NakamaClient.NoInternetError));
                 return promise;
             }
             
@@ -507,8 +507,7 @@ namespace Cloud
         }
         
         /// <summary>
-        /// Also used for the friends leaderboard, and repeated as a local variable in the bot
-        /// generator.
+        /// Also used for the friends leaderboard and the bot generator.
         /// </summary>
         private const string TopPrestigeLeaderboardId = "ec64e429-c6f1-4675-96b2-ca55857c2c95";
         public static IPromise<List<LeaderboardData>> LoadPrestigeLeaderboard()
@@ -597,10 +596,9 @@ namespace Cloud
                     // adding avatars
                     foreach (var pair in pairs)
                     {
-                        var pair1 = pair;
                         // Results are matched back by Facebook id. Two friends with the same id
                         // would both map to the first match.
-                        var user = friends.Find(innerUser => string.Equals(pair1.Key, innerUser.FacebookId));
+                        var user = friends.Find(innerUser => string.Equals(pair.Key, innerUser.FacebookId));
                         if (user != null)
                         {
                             user.Avatar = pair.Value;
@@ -706,13 +704,13 @@ namespace Cloud
                 });
         }
         
-        public static IPromise SendTowerBestResult(long value, string location, string displayBame, string avatar)
+        public static IPromise SendTowerBestResult(long value, string location, string displayName, string avatar)
         {
             if (!TowerLeaderboardsIds.ContainsKey(location))
             {
                 return Promise.Rejected(new ArgumentException($"location `{location}` not have leaderboard"));
             }
-            return NakamaClient.SetLeaderboardValue(TowerLeaderboardsIds[location], value, displayBame, avatar);
+            return NakamaClient.SetLeaderboardValue(TowerLeaderboardsIds[location], value, displayName, avatar);
         }
 
         /// <summary>
@@ -834,8 +832,6 @@ namespace Cloud
 
         public IEnumerator GenerateBotsCorotine()
         {
-            var TopPrestigeLeaderboardId = "ec64e429-c6f1-4675-96b2-ca55857c2c95";
-
             var ids = new[]
             {
                 "818b537f-b201-428f-ab80-daea0e7c796b",

@@ -123,7 +123,7 @@ namespace Cloud
 
             // Finished clocks are collected first and removed afterwards. The loop runs over a
             // copy, because an expiring clock's handlers may send requests that add clocks.
-            List<Clock> donned = new List<Clock>();
+            List<Clock> finished = new List<Clock>();
             foreach (var clock in _timers.ToArray())
             {
                 // deltaTime is in whatever unit the caller passes. With per-frame seconds, the 5
@@ -131,11 +131,11 @@ namespace Cloud
                 clock.Update(deltaTime);
                 if (clock.IsDone)
                 {
-                    donned.Add(clock);
+                    finished.Add(clock);
                 }
             }
 
-            foreach (var clock in donned)
+            foreach (var clock in finished)
             {
                 _timers.Remove(clock);
             }
@@ -883,13 +883,13 @@ namespace Cloud
                             // The Facebook id comes from the friend's profile metadata, which
                             // UpdateFacebookMetadata writes.
                             var metadata = CloudUserMetadata.FromJson(result.Metadata);
-                            var friendshipDatum = new FbUser
+                            var friend = new FbUser
                             {
                                 NakamaId = result.Id,
                                 FacebookId = metadata.FacebookId,
                                 Name = result.Fullname,
                             };
-                            list.Add(friendshipDatum);
+                            list.Add(friend);
                         }
                     }
                     promise.Resolve(list);
@@ -1023,11 +1023,11 @@ namespace Cloud
             }
             Debug.Log("Write to cloud storage start");
             var promise = new Promise();
-            var storageWavyMessage = new NStorageWriteMessage.Builder()
+            var storageWriteMessage = new NStorageWriteMessage.Builder()
                 .Write(bucket, collection, record, value)
                 .Build();
             // The value is written as given, and a success resolves with no result data.
-            _client.Send(storageWavyMessage, 
+            _client.Send(storageWriteMessage, 
                 list =>
                 {
                     Debug.Log("Write to cloud storage success");
@@ -1056,10 +1056,10 @@ namespace Cloud
             }
             Debug.Log("Read cloud storage start");
             var promise = new Promise<string>();
-            var nStorageFetchMessage = new NStorageFetchMessage.Builder()
+            var storageFetchMessage = new NStorageFetchMessage.Builder()
                 .Fetch(bucket, collection, record, _userId)
                 .Build();
-            _client.Send(nStorageFetchMessage,
+            _client.Send(storageFetchMessage,
                 storageData =>
                 {
                     Debug.Log("Read cloud storage success");
