@@ -444,35 +444,35 @@ public class GameSimulator : MonoBehaviour
                 var mods = new List<SimulateModificator>();
                 if (userBuilding.Parameters.ModificatorType == ModificatorTypes.TowerCoins)
                 {
-                    var mods1 = SimulateModificatorSystem.GetModsByType(ModificatorTypes.TowerCoins);
+                    var towerCoinsMods = SimulateModificatorSystem.GetModsByType(ModificatorTypes.TowerCoins);
 
-                    var mods2 = SimulateModificatorSystem.GetModsByType(ModificatorTypes.AllCoins);
+                    var allCoinsMods = SimulateModificatorSystem.GetModsByType(ModificatorTypes.AllCoins);
 
-                    foreach (var mod in mods1)
+                    foreach (var mod in towerCoinsMods)
                     {
                         mods.Add(mod);
                     }
 
-                    foreach (var mod in mods2)
+                    foreach (var mod in allCoinsMods)
                     {
                         mods.Add(mod);
                     }
                 }
                 else if (userBuilding.Parameters.ModificatorType == ModificatorTypes.IncomeTime)
                 {
-                    var mods1 = SimulateModificatorSystem.GetModsByType(ModificatorTypes.IncomeTime);
+                    var incomeTimeMods = SimulateModificatorSystem.GetModsByType(ModificatorTypes.IncomeTime);
                     // An IncomeTime building without a target shows all IncomeTime mods; otherwise
                     // only mods aimed at the same target.
                     if (userBuilding.Modificator.TargetBuilding == null)
                     {
-                        foreach (var mod in mods1)
+                        foreach (var mod in incomeTimeMods)
                         {
                             mods.Add(mod);
                         }
                     }
                     else
                     {
-                        foreach (var mod in mods1)
+                        foreach (var mod in incomeTimeMods)
                         {
                             if (mod.TargetBuilding == userBuilding.Modificator.TargetBuilding)
                             {
@@ -496,23 +496,23 @@ public class GameSimulator : MonoBehaviour
             else if (userBuilding.BonusType == BonusType.PassiveIncome)
             {
                 var coins = $"{userBuilding.GetPassiveCoins().ToFormattedString('.', 2)}/{userBuilding.GetPassiveTime():F2}s";
-                var ccHour = "0";
-                var ccRatio = "0%";
+                var cpsText = "0";
+                var cpsRatio = "0%";
                 // Buildings left out of cpsByBuildings because they do not auto collect show 0 and
                 // 0%.
                 if (cpsByBuildings.ContainsKey(userBuilding) && cpsByBuildings[userBuilding] > 0)
                 {
-                    ccHour = cpsByBuildings[userBuilding].ToFormattedString('.', 2);
-                    ccRatio = (cpsByBuildings[userBuilding] / cps * 100).ToString("F2") + "%";
+                    cpsText = cpsByBuildings[userBuilding].ToFormattedString('.', 2);
+                    cpsRatio = (cpsByBuildings[userBuilding] / cps * 100).ToString("F2") + "%";
                 }
 
                 if (!UseCompactReport)
                 {
                     csv.Add(coins);
-                    csv.Add(ccHour);
+                    csv.Add(cpsText);
                 }
 
-                csv.Add(ccRatio);
+                csv.Add(cpsRatio);
             }
 
             if (!UseCompactReport)
@@ -569,10 +569,9 @@ public class GameSimulator : MonoBehaviour
 
     private string SaveToFile(string csv)
     {
-        var filePath = string.Empty;
         var folder = string.IsNullOrEmpty(SavePath) ? Application.persistentDataPath : SavePath;
         Directory.CreateDirectory(folder);
-        filePath = Path.Combine(folder, GetFileName() + ".csv");
+        var filePath = Path.Combine(folder, GetFileName() + ".csv");
         File.WriteAllText(filePath, csv, Encoding.UTF8);
 
         return filePath;
@@ -665,11 +664,11 @@ public class GameSimulator : MonoBehaviour
         {
             // An IncomeTime improvement on a modifier building is redirected to the building that
             // building speeds up.
-            foreach (var building in userBuilding.Mods)
+            foreach (var mod in userBuilding.Mods)
             {
-                if (building.Type == ModificatorTypes.IncomeTime)
+                if (mod.Type == ModificatorTypes.IncomeTime)
                 {
-                    userBuilding = building.TargetBuilding;
+                    userBuilding = mod.TargetBuilding;
                     break;
                 }
             }
@@ -708,8 +707,8 @@ public class GameSimulator : MonoBehaviour
                 }
 
                 var costOnNextLevel = userBuilding.GetCoinsCostOnNextLevel();
-                var have = costOnNextLevel <= _score.Coins;
-                if (have)
+                var affordable = costOnNextLevel <= _score.Coins;
+                if (affordable)
                 {
                     // The free crystal upgrade removes FreeUpgradeSec from each upgrade's time,
                     // never going below zero.
@@ -801,17 +800,17 @@ public class GameSimulator : MonoBehaviour
 
         _buildingsToUpgrade.Sort((b1, b2) =>
         {
-            var f1 = b1.GetCoinsCostOnNextLevel();
-            var f2 = b2.GetCoinsCostOnNextLevel();
+            var cost1 = b1.GetCoinsCostOnNextLevel();
+            var cost2 = b2.GetCoinsCostOnNextLevel();
             if (BuildingPricePriotity == Order.Asc)
             {
                 // The comparer never returns 0, so buildings of equal cost are placed in no set
                 // order.
-                return f1 - f2 >= 0 ? 1 : -1;
+                return cost1 - cost2 >= 0 ? 1 : -1;
             }
             else
             {
-                return f1 - f2 <= 0 ? 1 : -1;
+                return cost1 - cost2 <= 0 ? 1 : -1;
             }
         });
 

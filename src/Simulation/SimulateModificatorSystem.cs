@@ -41,15 +41,15 @@ namespace Simulation
         /// Multiplies only location-wide mods (null target); the product is rounded to two
         /// decimals.
         /// </summary>
-        public static double GetModsValueOnLocation(ModificatorTypes bonusType)
+        public static double GetModsValueOnLocation(ModificatorTypes modType)
         {
             double res = 1;
-            if (!_mods.ContainsKey(bonusType))
+            if (!_mods.ContainsKey(modType))
             {
                 return res;
             }
 
-            foreach (var mod in _mods[bonusType])
+            foreach (var mod in _mods[modType])
             {
                 if (mod.TargetBuilding == null)
                 {
@@ -64,15 +64,15 @@ namespace Simulation
         /// Multiplies location-wide mods and mods aimed at this building, matched by name; 1 when
         /// none exist.
         /// </summary>
-        public static double GetModsValueOnBuilding(ModificatorTypes bonusType, SimulateBuilding building)
+        public static double GetModsValueOnBuilding(ModificatorTypes modType, SimulateBuilding building)
         {
             double res = 1;
-            if (!_mods.ContainsKey(bonusType))
+            if (!_mods.ContainsKey(modType))
             {
                 return res;
             }
 
-            foreach (var mod in _mods[bonusType])
+            foreach (var mod in _mods[modType])
             {
                 if (mod.TargetBuilding == null ||
                     string.Equals(mod.TargetBuilding.Name, building.Name))
