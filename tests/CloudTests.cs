@@ -73,7 +73,6 @@ namespace Tests
 
     public class CloudTests
     {
-        // Job 9: sign-in.
         [Fact]
         public void SignsInByDeviceAndSyncsTheProfile()
         {
@@ -132,7 +131,6 @@ namespace Tests
             Assert.Single(NakamaServer.Users);
         }
 
-        // Job 10: Facebook login and link.
         [Fact]
         public void FacebookLoginLinksTheAccount()
         {
@@ -257,7 +255,6 @@ namespace Tests
             Assert.Equal(0, Net.Logged("Collection was modified"));
         }
 
-        // Job 13: cloud save.
         [Fact]
         public void SavesGoToTheCloudAndAnotherDevicesSaveIsOffered()
         {
@@ -333,7 +330,6 @@ namespace Tests
             Assert.Equal(MainUiSystem.PopupState.SaveSync, Net.Popup);
         }
 
-        // Job 14: invite friends.
         [Fact]
         public void InviteInitsThenLogsInThenInvites()
         {

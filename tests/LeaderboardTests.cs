@@ -39,7 +39,6 @@ namespace Tests
             }
         }
 
-        // Job 11: posting.
         [Fact]
         public void TheTowerBestIsPostedOnGameOver()
         {
@@ -148,7 +147,6 @@ namespace Tests
             Assert.Equal("My City", Meta(Assert.Single(NakamaServer.Records(Net.Megapolis))).DisplayName);
         }
 
-        // Job 12: loading.
         [Fact]
         public void BoardsLoadWithNamesAvatarsAndScores()
         {
@@ -231,7 +229,6 @@ namespace Tests
             Assert.Equal(Enumerable.Range(1, 200), rows.Select(r => r.Place));
         }
 
-        // Job 15: test entries.
         [Fact]
         public void GenerateBotsWritesTestEntries()
         {
