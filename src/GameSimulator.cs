@@ -153,7 +153,7 @@ public class GameSimulator : MonoBehaviour
         }
 
         var time = UnityEngine.Time.realtimeSinceStartup - _startTime;
-        Debug.LogFormat("Simulation time: {0}", TimeHelper.FormatTime((int) time, false));
+        Debug.LogFormat("Simulation time: {0}", TimeHelper.FormatTime(time, false));
     }
 
     public IEnumerator SimulateCoroutine()
@@ -285,7 +285,7 @@ public class GameSimulator : MonoBehaviour
         }
 
         var time = UnityEngine.Time.realtimeSinceStartup - _startTime;
-        Debug.LogFormat("Simulation time: {0}", TimeHelper.FormatTime((int) time, false));
+        Debug.LogFormat("Simulation time: {0}", TimeHelper.FormatTime(time, false));
 
         if (QuitOnComplete)
         {

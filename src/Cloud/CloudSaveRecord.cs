@@ -35,9 +35,9 @@ namespace Cloud
 
         public static OnlineSaveData FromBytes(byte[] value)
         {
-            var utf8 = Encoding.UTF8.GetString(value);
+            var json = Encoding.UTF8.GetString(value);
             // Malformed JSON leaves Save unset, and that value goes straight to Decompress.
-            var compressed = JsonUtility.FromJson<CloudSaveRecord>(utf8).Save;
+            var compressed = JsonUtility.FromJson<CloudSaveRecord>(json).Save;
             return OnlineSaveData.Decompress(compressed);
         }
     }
