@@ -536,7 +536,6 @@ namespace Cloud
         public static IPromise UpdateDisplayName(string playerDisplayName)
         {
             Debug.LogFormat("Start update username to: {0}", playerDisplayName);
-            var promise = new Promise();
             // The flag is cleared before sending and set again only in the success callback. A
             // stored false therefore means the last name change has not been confirmed by the
             // server.
@@ -546,6 +545,7 @@ namespace Cloud
             {
                 return AutoLogin().Then(() => UpdateDisplayName(playerDisplayName));
             }
+            var promise = new Promise();
             var selfUpdateMessage = new NSelfUpdateMessage.Builder()
                 .Fullname(playerDisplayName)
                 .Build();
@@ -569,7 +569,6 @@ namespace Cloud
         public static IPromise UpdateAvatar(string selectedAvatar)
         {
             Debug.LogFormat("Start update avatar to: {0}", selectedAvatar);
-            var promise = new Promise();
             // Same pattern as the name flag: it stays false until the server confirms the avatar.
             ObscuredPrefs.SetBool(PrefNames.CloudAvatarUpdated, false);
             // A request sent while offline is lost, so it is sent only after the login.
@@ -577,6 +576,7 @@ namespace Cloud
             {
                 return AutoLogin().Then(() => UpdateAvatar(selectedAvatar));
             }
+            var promise = new Promise();
             var selfUpdateMessage = new NSelfUpdateMessage.Builder()
                 .AvatarUrl(selectedAvatar)
                 .Build();
